@@ -22,7 +22,7 @@ public class AnimationsManager : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-	
+        fieldOfView = Camera.main.fieldOfView;
 	}
 	
 	// Update is called once per frame
@@ -77,7 +77,7 @@ public class AnimationsManager : MonoBehaviour {
 
     float caculateDistence() {
 
-        // With the front camera the last read field of view is reused; it is 0 until one is read.
+        // With the front camera the last read field of view is reused; Start reads the first.
         if (!convertCamera.isCameraFront)
         {
             fieldOfView = Camera.main.fieldOfView;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Touch-driven rotate, pinch-scale and two-finger move for the object this is attached to, plus
@@ -43,10 +44,8 @@ public class FAR3DInteraction : MonoBehaviour {
     public void rotate(string str) {
         Debug.Log("=======rotate");
         string[] strs = str.Split(",".ToCharArray());
-        // Values parse with the current culture, so a comma-decimal locale would split the numbers
-        // wrongly.
-        float x = float.Parse(strs[0]) * 0.8f;
-        float y = float.Parse(strs[1]) * 0.8f;
+        float x = float.Parse(strs[0], CultureInfo.InvariantCulture) * 0.8f;
+        float y = float.Parse(strs[1], CultureInfo.InvariantCulture) * 0.8f;
         if(Mathf.Abs(x) > Mathf.Abs(y)) {
             this.transform.Rotate(convertCamera.transform.up * x, Space.World);
         } else {
@@ -60,7 +59,7 @@ public class FAR3DInteraction : MonoBehaviour {
     /// </summary>
     public void pinch(string s) {
         Debug.Log("=======pinch");
-        float pinchScale = float.Parse(s);
+        float pinchScale = float.Parse(s, CultureInfo.InvariantCulture);
         Debug.Log("pinchScale=" + pinchScale);
         float scaleX = this.transform.localScale.x;
         float scaleY = this.transform.localScale.y;
@@ -75,8 +74,8 @@ public class FAR3DInteraction : MonoBehaviour {
         }
         Debug.Log("=======move");
         string[] strs = str.Split(",".ToCharArray());
-        float x = float.Parse(strs[0]);
-        float y = float.Parse(strs[1]);
+        float x = float.Parse(strs[0], CultureInfo.InvariantCulture);
+        float y = float.Parse(strs[1], CultureInfo.InvariantCulture);
         
         this.transform.Translate(convertCamera.transform.up * -y * moveSpeed, Space.World);
         this.transform.Translate(convertCamera.transform.right * x * moveSpeed, Space.World);

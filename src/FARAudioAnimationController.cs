@@ -43,9 +43,9 @@ public class FARAudioAnimationController : MonoBehaviour {
                 } else if(isPlayedAudio && audio.time == 0 && audio.isPlaying) {                 
                     return;
                 } else if(isPlayedAudio && !audio.isPlaying) {
-                    // Type "1" moves on to the next state after the audio ends; any other type
-                    // goes back through "reset". A type left null throws here.
-                    if(type.Equals("1")) {
+                    // Type "1" moves on to the next state after the audio ends; any other type,
+                    // or none, goes back through "reset".
+                    if("1".Equals(type)) {
                         animator.SetTrigger("next");
                     } else {
                         animator.SetTrigger("reset");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using AnimatedGifPlayer;
 using UnityEngine;
@@ -92,7 +93,7 @@ public class FARMessageHandle : MonoBehaviour
     /// </summary>
     void setMagnification(string magnification)
     {
-        float.TryParse(magnification, out this.magnification);
+        float.TryParse(magnification, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out this.magnification);
         trackingStateController.changeImageTargetSize();
     }
 
