@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using cn.sharerec;
 using UnityEngine;
 using UnityEngine.UI;
 using Vuforia;
