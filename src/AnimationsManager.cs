@@ -42,10 +42,10 @@ public class AnimationsManager : MonoBehaviour {
         }
 
         if (mDoAnimationTo3D) {
-            aroNodeTransform.position = Vector3.Lerp(overlayPosition.position, Vector3.zero, t);
-            aroNodeTransform.rotation = Quaternion.Lerp(overlayPosition.rotation, Quaternion.identity, t);
+            aroNodeTransform.localPosition = Vector3.Lerp(startPosition, Vector3.zero, t);
+            aroNodeTransform.localRotation = Quaternion.Lerp(startRotation, Quaternion.identity, t);
 
-            if (Vector3.Distance(aroNodeTransform.localPosition, Vector3.zero) == 0 && Quaternion.Angle(Quaternion.identity, aroNodeTransform.rotation) == 0)
+            if (Vector3.Distance(aroNodeTransform.localPosition, Vector3.zero) == 0 && Quaternion.Angle(Quaternion.identity, aroNodeTransform.localRotation) == 0)
             {
                 mDoAnimationTo3D = false;
             }

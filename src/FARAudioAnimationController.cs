@@ -105,6 +105,7 @@ public class FARAudioAnimationController : MonoBehaviour {
             }
             yield return new WaitForEndOfFrame();
         }
+        www.Dispose();
     }
     /// <summary>
     /// Needs the model to be loaded; otherwise the Animator and the audio array are null.

@@ -60,6 +60,7 @@ public class FARLoadMultipleImage : MonoBehaviour {
         string[] strs = args.Split("#".ToCharArray());
         string basePath = strs[0];
         string[] paths = strs[1].Split(",".ToCharArray());
+        list.Clear();
 
         for(var i = 0; i < paths.Length; i++) {
             pictureCount = paths.Length;
@@ -77,6 +78,7 @@ public class FARLoadMultipleImage : MonoBehaviour {
                 this.transform.localScale = new Vector3(1, firstScaleH, 1);
                 currentPositon = 0;
             }
+            www.Dispose();
         }
         GameObject.Find("MessageCenter").SendMessage("onLoadFinished");
     }
@@ -87,6 +89,10 @@ public class FARLoadMultipleImage : MonoBehaviour {
                 touchDown = touch.position;
             } else if(touch.phase == TouchPhase.Ended) {
                 touchUp = touch.position;
+                // Swipes are ignored until every picture of the set has loaded.
+                if(list.Count < pictureCount) {
+                    return;
+                }
                 // The swipe axis and direction depend on how the content is oriented, so a forward
                 // swipe always means next. A swipe under 50 pixels is ignored.
                 switch(orientationHandle.currentAroOrientation) {

@@ -137,7 +137,7 @@ public class FARLoadObj : MonoBehaviour
         else
             Debug.Log("Downloaded " + www.bytesDownloaded + " bytes");
 
-        result(www.texture);
+        result(www.error == null ? www.texture : null);
     }
 
     public void onLoaded(GameObject obj)

@@ -51,6 +51,12 @@ public class JobTests : SceneTest
         Assert.True(Vector3.Distance(Find("aroNode").position, Find("Position2D").position) < 0.01f);
         Play("found");
         Assert.True(Vector3.Distance(Find("aroNode").position, Vector3.zero) < 0.01f);
+        Play("lost");
+        Find("ImageTarget").position = new Vector3(10, 0, 300);
+        Find("ImageTarget").rotation = Quaternion.Euler(0, 30, 0);
+        Play("found");
+        Assert.True(Vector3.Distance(Find("aroNode").position, Find("ImageTarget").position) < 0.01f);
+        Assert.True(Quaternion.Angle(Quaternion.identity, Find("aroNode").localRotation) < 0.1f);
     }
 
     [Fact]

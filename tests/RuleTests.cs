@@ -21,6 +21,8 @@ public class RuleTests : SceneTest
         Png("d.png", 100, 30); Png("e.png", 100, 40);
         Play($"MessageCenter onLoadMultipleImage {dir}#d.png,e.png", "MessageCenter slideImage 1");
         Assert.Equal(40, Shown.height);
+        Play($"MultipleImage(Clone) loadPictures {dir}#a.png,b.png", "MessageCenter slideImage 1");
+        Assert.Equal(50, Shown.height);
     }
 
     [Fact]
