@@ -98,20 +98,19 @@ public class AnimationsManager : MonoBehaviour {
 
         float scaleTmp;
 
-        float aroScaleH = screenH / screenW;
+        float screenScaleH = screenH / screenW;
 
-        float aroScaleW = imageTarget.GetComponent<FARTrackingStateController>().getAroScaleH();
+        float aroScaleH = imageTarget.GetComponent<FARTrackingStateController>().getAroScaleH();
         // Whichever ratio is larger decides whether height or width limits the fit.
-        if (aroScaleW > aroScaleH)
+        if (aroScaleH > screenScaleH)
         {
-            scaleTmp = screenH / aroScaleW;
+            scaleTmp = screenH / aroScaleH;
         }
         else {
             scaleTmp = screenW;
         }
         
-        float distanceAuto = scaleH / scaleTmp;
-        return distanceAuto;
+        return scaleH / scaleTmp;
     }
 
 }
