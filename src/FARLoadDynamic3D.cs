@@ -39,7 +39,7 @@ public class FARLoadDynamic3D : MonoBehaviour {
             AssetBundleRequest request = bundle.LoadAllAssetsAsync<GameObject>();
             yield return request.isDone;
             GameObject perfab = request.asset as GameObject;
-            GameObject obj = (GameObject)Instantiate(perfab);
+            GameObject obj = Instantiate(perfab);
             obj.transform.parent = this.gameObject.transform;
             obj.transform.localPosition = perfab.transform.position;
             obj.transform.localRotation = perfab.transform.localRotation;

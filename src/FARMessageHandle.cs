@@ -305,7 +305,7 @@ public class FARMessageHandle : MonoBehaviour
     private GameObject initARO(GameObject prefab)
     {
         // Every renderer under aroNode, the new one included, stays disabled until onLoadFinished.
-        GameObject aro = (GameObject)Instantiate(prefab, aroNode.transform);
+        GameObject aro = Instantiate(prefab, aroNode.transform);
         aro.transform.localPosition = Vector3.zero;
         aro.transform.localScale = prefab.transform.localScale;
         renders = aroNode.GetComponentsInChildren<Renderer>();
