@@ -154,7 +154,7 @@ public class FARLoadObj : MonoBehaviour
         obj.transform.parent = transform;
         obj.transform.localPosition = gameObject.transform.localPosition;
         obj.transform.localRotation = Quaternion.Euler(-90f, 0, -180);
-        obj.transform.localScale = new Vector3(1f, 1f, 1f);
+        obj.transform.localScale = Vector3.one;
         //计算包围盒         
         Vector3 objBounds;
         // The size comes from the object's own mesh, or from the first MeshFilter among its
