@@ -84,9 +84,9 @@ public class FARLoadMusic : MonoBehaviour {
 
     private string formatTime(float seconds) {
         // Whole seconds are shown as m:ss, so 125.7 s displays as "2:05".
-        int mine = (int)seconds / 60;
+        int minute = (int)seconds / 60;
         int second = (int)seconds % 60;
-        return mine + ":" + string.Format("{0:D2}", second);
+        return minute + ":" + string.Format("{0:D2}", second);
 
     }
 }
