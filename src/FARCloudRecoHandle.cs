@@ -138,11 +138,11 @@ public class FARCloudRecoHandle : MonoBehaviour, ICloudRecoEventHandler {
             if(targetFinder == null){
                 return;
             }
-            bool temp = targetFinder.IsRequesting();
-            if(isRequesting == temp){
+            bool requesting = targetFinder.IsRequesting();
+            if(isRequesting == requesting){
                 return;
             }
-            isRequesting = temp;
+            isRequesting = requesting;
             FARMessageHandle.sendMessageToAndroid("onUnityScanRequestStateChange",isRequesting); 
         }
    
