@@ -68,10 +68,10 @@ public class FARLoadMultipleImage : MonoBehaviour {
             yield return www;
             list.Add(www.texture);
             if(i == 0 && www.texture != null) {
-                float scaleH = www.texture.height;
+                float height = www.texture.height;
 
-                float scaleW = www.texture.width;
-                firstScaleH = scaleH / scaleW;
+                float width = www.texture.width;
+                firstScaleH = height / width;
                 Debug.Log("multiplefirstscale" + firstScaleH);
                 GameObject.Find("ImageTarget").SendMessage("setAroScaleH", firstScaleH);
                 textureRenderer.material.SetTexture("_MainTex", www.texture);
